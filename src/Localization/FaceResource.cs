@@ -1,0 +1,5 @@
+namespace Zalvotia.Ics.Face.Localization;
+
+public class FaceResource
+{
+}

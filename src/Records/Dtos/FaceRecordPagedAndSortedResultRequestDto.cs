@@ -1,0 +1,7 @@
+using Volo.Abp.Application.Dtos;
+
+namespace Zalvotia.Ics.Face.Records.Dtos;
+
+public class FaceRecordPagedAndSortedResultRequestDto : PagedAndSortedResultRequestDto
+{
+}
