@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.DependencyInjection;
+using Zalvotia.Ics.Face.EntityFrameworkCore;
+
+namespace Zalvotia.Ics.Face.Tests;
+
+/// <summary>
+/// The real Program over a SQLite file of the test's own.
+/// </summary>
+public class FaceApiFactory : WebApplicationFactory<Program>
+{
+    private readonly string _path = Path.Combine(Path.GetTempPath(), $"face-test-{Guid.NewGuid():N}.db");
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+    {
+        builder.UseSetting("ConnectionStrings:Default", $"Data Source={_path}");
+    }
+
+    /// <summary>
+    /// Writes rows as the device side does.
+    /// </summary>
+    public async Task SeedAsync(params object[] rows)
+    {
+        using var scope = Services.CreateScope();
+        var dbContext = scope.ServiceProvider.GetRequiredService<FaceDbContext>();
+        dbContext.AddRange(rows);
+        await dbContext.SaveChangesAsync();
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        SqliteConnection.ClearAllPools();
+        File.Delete(_path);
+    }
+}
