@@ -172,8 +172,7 @@ namespace Zalvotia.Ics.Face.Clients
                     .LastOrDefault(r => r.RecordTime.TimeOfDay > attendanceSetting.SecondCheckInTime);
 
                 // The text built here must match exactly, because the counts below search it for
-                // substrings. Both halves missing gives "缺勤". A morning late with no early leave
-                // is replaced by the afternoon absence and is lost.
+                // substrings. Both halves missing gives "缺勤".
                 if (firstCheckIn2 == null || lastCheckOut2 == null)
                 {
                     if (status == "上午缺勤")
@@ -182,7 +181,7 @@ namespace Zalvotia.Ics.Face.Clients
                     }
                     else
                     {
-                        status = (status == "上午迟到 上午早退" || status == "上午早退") ? $"{status} 下午缺勤" : "下午缺勤";
+                        status = (status == "上午迟到 上午早退" || status == "上午早退" || status == "上午迟到") ? $"{status} 下午缺勤" : "下午缺勤";
                     }
                 }
                 else

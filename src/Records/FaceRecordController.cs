@@ -153,7 +153,7 @@ public class FaceRecordController : FaceController,
 
     [HttpGet]
     [Route("employee-last/{employeeId}")]
-    public Task<FaceRecordDto> GetEmployeeLastAsync([FromQuery] Guid employeeId)
+    public Task<FaceRecordDto> GetEmployeeLastAsync(Guid employeeId)
     {
         return _service.GetEmployeeLastAsync(employeeId);
     }
