@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using Zalvotia.Ics.Face.EntityFrameworkCore;
+using Zalvotia.Ics.Face.Records;
 
 namespace Zalvotia.Ics.Face.Tests;
 
@@ -30,6 +31,15 @@ public class FaceApiFactory : WebApplicationFactory<Program>
         var dbContext = scope.ServiceProvider.GetRequiredService<FaceDbContext>();
         dbContext.AddRange(rows);
         await dbContext.SaveChangesAsync();
+    }
+
+    public static FaceRecord Record(string employeeName, DateTime time, string deviceNo = "D1", string moduleCode = "gate")
+    {
+        return new FaceRecord
+        {
+            EmployeeId = new Guid(employeeName.GetHashCode(), 0, 0, new byte[8]), EmployeeName = employeeName,
+            DepartmentName = "工程部", DeviceNo = deviceNo, ModuleCode = moduleCode, RecordTime = time
+        };
     }
 
     protected override void Dispose(bool disposing)
