@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
 using NPOI.XSSF.UserModel;
@@ -13,32 +12,22 @@ using static Zalvotia.Ics.Face.Tests.FaceApiFactory;
 
 namespace Zalvotia.Ics.Face.Tests;
 
-public class AttendanceTests : IDisposable
+public class AttendanceTests : FaceApiTest
 {
     private const string Url = "/api/ics/face/records/attendance";
-    private readonly FaceApiFactory _factory = new();
-    private readonly HttpClient _client;
-
-    public AttendanceTests()
-    {
-        _client = _factory.CreateClient();
-    }
-
-    public void Dispose() => _factory.Dispose();
-
     private static DateTime At(int day, string time) => new DateTime(2020, 4, day).Add(TimeSpan.Parse(time));
 
     private async Task<AttendanceDto> AprilAsync(params DateTime[] scans)
     {
-        await _factory.SeedAsync(scans.Select(time => (object)Record("张三", time)).ToArray());
-        var list = await _client.GetFromJsonAsync<ListResultDto<AttendanceDto>>($"{Url}?Month=2020-04-15");
+        await Factory.SeedAsync(scans.Select(time => (object)Record("张三", time)).ToArray());
+        var list = await Client.GetFromJsonAsync<ListResultDto<AttendanceDto>>($"{Url}?Month=2020-04-15");
         return Assert.Single(list.Items);
     }
 
     [Fact]
     public async Task List_gives_a_state_a_day_for_each_employee_with_a_record_in_the_month()
     {
-        await _factory.SeedAsync(Record("李四", At(1, "07:50").AddMonths(-1)), Record("王五", At(30, "23:00").AddHours(2)));
+        await Factory.SeedAsync(Record("李四", At(1, "07:50").AddMonths(-1)), Record("王五", At(30, "23:00").AddHours(2)));
 
         var row = await AprilAsync(At(1, "07:50"), At(1, "18:10"));
 
@@ -57,7 +46,7 @@ public class AttendanceTests : IDisposable
     [Fact]
     public async Task Day_rule_takes_the_first_attendance_setting()
     {
-        await _factory.SeedAsync(new FaceAttendanceSetting { FirstCheckInTime = new TimeSpan(9, 0, 0), SecondCheckOutTime = new TimeSpan(17, 0, 0) });
+        await Factory.SeedAsync(new FaceAttendanceSetting { FirstCheckInTime = new TimeSpan(9, 0, 0), SecondCheckOutTime = new TimeSpan(17, 0, 0) });
 
         var row = await AprilAsync(At(1, "08:50"), At(1, "17:05"));
 
@@ -67,9 +56,9 @@ public class AttendanceTests : IDisposable
     [Fact]
     public async Task Day_rule_gives_today_and_after_nothing_to_count()
     {
-        await _factory.SeedAsync(Record("张三", DateTime.Now));
+        await Factory.SeedAsync(Record("张三", DateTime.Now));
 
-        var row = Assert.Single((await _client.GetFromJsonAsync<ListResultDto<AttendanceDto>>($"{Url}?Month={DateTime.Today:yyyy-MM-dd}")).Items);
+        var row = Assert.Single((await Client.GetFromJsonAsync<ListResultDto<AttendanceDto>>($"{Url}?Month={DateTime.Today:yyyy-MM-dd}")).Items);
 
         Assert.All(row.Days.Skip(DateTime.Today.Day - 1), day => Assert.Equal(AttendanceDtoState.Normal, day));
         Assert.All(row.Days.Take(DateTime.Today.Day - 1), day => Assert.Equal(AttendanceDtoState.Exist, day));
@@ -78,9 +67,9 @@ public class AttendanceTests : IDisposable
     [Fact]
     public async Task Export_writes_names_state_texts_and_counts_in_36_columns()
     {
-        await _factory.SeedAsync(Record("张三", At(1, "08:10")), Record("张三", At(1, "18:30")), Record("张三", At(2, "07:50")), Record("张三", At(2, "18:10")));
+        await Factory.SeedAsync(Record("张三", At(1, "08:10")), Record("张三", At(1, "18:30")), Record("张三", At(2, "07:50")), Record("张三", At(2, "18:10")));
 
-        var sheet = new XSSFWorkbook(await _client.GetStreamAsync($"{Url}/export?Month=2020-04-01")).GetSheetAt(0);
+        var sheet = new XSSFWorkbook(await Client.GetStreamAsync($"{Url}/export?Month=2020-04-01")).GetSheetAt(0);
         var row = sheet.GetRow(1);
 
         Assert.Equal(36, sheet.GetRow(0).LastCellNum);

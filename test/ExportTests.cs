@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using NPOI.XSSF.UserModel;
 using Xunit;
@@ -9,26 +8,16 @@ using static Zalvotia.Ics.Face.Tests.FaceApiFactory;
 
 namespace Zalvotia.Ics.Face.Tests;
 
-public class ExportTests : IDisposable
+public class ExportTests : FaceApiTest
 {
     private const string Url = "/ics/face/exports";
-    private readonly FaceApiFactory _factory = new();
-    private readonly HttpClient _client;
-
-    public ExportTests()
-    {
-        _client = _factory.CreateClient();
-    }
-
-    public void Dispose() => _factory.Dispose();
-
     [Fact]
     public async Task Record_fills_the_template_with_the_pages_record_times()
     {
         var day = new DateTime(2020, 3, 2);
-        await _factory.SeedAsync(Record("张三", day.AddHours(8)), Record("李四", day.AddHours(10)), Record("王五", day.AddHours(9)));
+        await Factory.SeedAsync(Record("张三", day.AddHours(8)), Record("李四", day.AddHours(10)), Record("王五", day.AddHours(9)));
 
-        var sheet = new XSSFWorkbook(await _client.GetStreamAsync($"{Url}/record?SkipCount=1&MaxResultCount=2")).GetSheetAt(0);
+        var sheet = new XSSFWorkbook(await Client.GetStreamAsync($"{Url}/record?SkipCount=1&MaxResultCount=2")).GetSheetAt(0);
 
         Assert.Equal("识别时间", sheet.GetRow(1).GetCell(0).StringCellValue);
         Assert.Equal(new[] { "2020-03-02 09:00:00", "2020-03-02 08:00:00" },
@@ -38,12 +27,12 @@ public class ExportTests : IDisposable
     [Fact]
     public async Task FaceAuthorization_writes_every_authorization_across_pages()
     {
-        await _factory.SeedAsync(Enumerable.Range(0, 150)
+        await Factory.SeedAsync(Enumerable.Range(0, 150)
             .Select(i => (object)new FaceEmployeeAuthorization { Name = "员工" + i, Code = $"E{i:000}" })
             .Append(new FaceEmployeeAuthorization { Name = "失败", Code = "F", FailedTime = new DateTime(2020, 3, 2, 9, 0, 0), FailedReason = "照片模糊" })
             .ToArray());
 
-        var sheet = new XSSFWorkbook(await _client.GetStreamAsync($"{Url}/face-authorization")).GetSheetAt(0);
+        var sheet = new XSSFWorkbook(await Client.GetStreamAsync($"{Url}/face-authorization")).GetSheetAt(0);
 
         Assert.Equal("人脸授权", sheet.SheetName);
         Assert.Equal(151, sheet.LastRowNum);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -48,4 +49,20 @@ public class FaceApiFactory : WebApplicationFactory<Program>
         SqliteConnection.ClearAllPools();
         File.Delete(_path);
     }
+}
+
+/// <summary>
+/// A fresh service and database for each test.
+/// </summary>
+public abstract class FaceApiTest : IDisposable
+{
+    protected readonly FaceApiFactory Factory = new();
+    protected readonly HttpClient Client;
+
+    protected FaceApiTest()
+    {
+        Client = Factory.CreateClient();
+    }
+
+    public void Dispose() => Factory.Dispose();
 }

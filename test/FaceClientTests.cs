@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Net.Http;
 using System.Linq;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
@@ -10,32 +9,22 @@ using Zalvotia.Ics.Face.Clients.Dtos;
 
 namespace Zalvotia.Ics.Face.Tests;
 
-public class FaceClientTests : IDisposable
+public class FaceClientTests : FaceApiTest
 {
     private const string Url = "/api/ics/face/clients/client";
     private static readonly Guid Group = Guid.NewGuid();
-    private readonly FaceApiFactory _factory = new();
-    private readonly HttpClient _client;
-
-    public FaceClientTests()
-    {
-        _client = _factory.CreateClient();
-    }
-
-    public void Dispose() => _factory.Dispose();
-
     private async Task<FaceClientDto> CreateAsync(string deviceNo, string moduleCode = "gate", Guid? groupId = null)
     {
-        var response = await _client.PostAsJsonAsync(Url,
+        var response = await Client.PostAsJsonAsync(Url,
             new CreateUpdateFaceClientDto { Name = "门口" + deviceNo, DeviceNo = deviceNo, ModuleCode = moduleCode, GroupId = groupId });
         response.EnsureSuccessStatusCode();
         return await response.Content.ReadFromJsonAsync<FaceClientDto>();
     }
 
-    private Task<FaceClientDto> GetAsync(Guid id) => _client.GetFromJsonAsync<FaceClientDto>($"{Url}/{id}");
+    private Task<FaceClientDto> GetAsync(Guid id) => Client.GetFromJsonAsync<FaceClientDto>($"{Url}/{id}");
 
     private Task BindAsync(string query, Guid bindId) =>
-        _client.PostAsync($"{Url}/bind?{query}moduleCode=door&bindId={bindId}", null);
+        Client.PostAsync($"{Url}/bind?{query}moduleCode=door&bindId={bindId}", null);
 
     [Fact]
     public async Task Create_reads_the_json_body()
@@ -51,7 +40,7 @@ public class FaceClientTests : IDisposable
     {
         var created = await CreateAsync("D1");
 
-        var response = await _client.PutAsJsonAsync($"{Url}/{created.Id}",
+        var response = await Client.PutAsJsonAsync($"{Url}/{created.Id}",
             new CreateUpdateFaceClientDto { Name = "大门", DeviceNo = "D2", ModuleCode = "gate" });
 
         response.EnsureSuccessStatusCode();
@@ -74,7 +63,7 @@ public class FaceClientTests : IDisposable
         await CreateAsync("D2");
         await CreateAsync("D3");
 
-        var page = await _client.GetFromJsonAsync<PagedResultDto<FaceClientDto>>($"{Url}?SkipCount=2&MaxResultCount=2");
+        var page = await Client.GetFromJsonAsync<PagedResultDto<FaceClientDto>>($"{Url}?SkipCount=2&MaxResultCount=2");
 
         Assert.Equal(3, page.TotalCount);
         Assert.Single(page.Items);
@@ -85,9 +74,9 @@ public class FaceClientTests : IDisposable
     {
         var created = await CreateAsync("D1");
 
-        (await _client.DeleteAsync($"{Url}/{created.Id}")).EnsureSuccessStatusCode();
+        (await Client.DeleteAsync($"{Url}/{created.Id}")).EnsureSuccessStatusCode();
 
-        Assert.Equal(HttpStatusCode.NoContent, (await _client.GetAsync($"{Url}/{created.Id}")).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await Client.GetAsync($"{Url}/{created.Id}")).StatusCode);
     }
 
     [Fact]
@@ -95,9 +84,9 @@ public class FaceClientTests : IDisposable
     {
         var created = await CreateAsync("D1");
 
-        var response = await _client.PostAsJsonAsync($"{Url}/or-update",
+        var response = await Client.PostAsJsonAsync($"{Url}/or-update",
             new CreateUpdateFaceClientDto { Name = "后门", DeviceNo = "D1", ModuleCode = "gate" });
-        var added = await (await _client.PostAsJsonAsync($"{Url}/or-update",
+        var added = await (await Client.PostAsJsonAsync($"{Url}/or-update",
             new CreateUpdateFaceClientDto { Name = "侧门", DeviceNo = "D9", ModuleCode = "gate" })).Content.ReadFromJsonAsync<FaceClientDto>();
 
         Assert.Equal(created.Id, (await response.Content.ReadFromJsonAsync<FaceClientDto>()).Id);
@@ -111,7 +100,7 @@ public class FaceClientTests : IDisposable
         await CreateAsync("D1", "gate");
         await CreateAsync("D2", "canteen");
 
-        var list = await _client.GetFromJsonAsync<ListResultDto<FaceClientDto>>($"{Url}/list?moduleCode=canteen");
+        var list = await Client.GetFromJsonAsync<ListResultDto<FaceClientDto>>($"{Url}/list?moduleCode=canteen");
 
         Assert.Equal("D2", Assert.Single(list.Items).DeviceNo);
     }
@@ -122,7 +111,7 @@ public class FaceClientTests : IDisposable
         await CreateAsync("D1", groupId: Group);
         await CreateAsync("D2", groupId: Guid.NewGuid());
 
-        var list = await _client.GetFromJsonAsync<ListResultDto<FaceClientDto>>($"{Url}/group-list?groupId={Group}");
+        var list = await Client.GetFromJsonAsync<ListResultDto<FaceClientDto>>($"{Url}/group-list?groupId={Group}");
 
         Assert.Equal("D1", Assert.Single(list.Items).DeviceNo);
     }
@@ -135,7 +124,7 @@ public class FaceClientTests : IDisposable
 
         await BindAsync($"faceClientId={created.Id}&", bindId);
 
-        var bound = await _client.GetFromJsonAsync<FaceClientDto>($"{Url}/by-bind-id/{bindId}");
+        var bound = await Client.GetFromJsonAsync<FaceClientDto>($"{Url}/by-bind-id/{bindId}");
         Assert.Equal((created.Id, "door"), (bound.Id, bound.ModuleCode));
     }
 
@@ -153,7 +142,7 @@ public class FaceClientTests : IDisposable
 
         await BindAsync("", bindId);
         Assert.Null((await GetAsync(second.Id)).BindId);
-        Assert.Equal(HttpStatusCode.NoContent, (await _client.GetAsync($"{Url}/by-bind-id/{bindId}")).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await Client.GetAsync($"{Url}/by-bind-id/{bindId}")).StatusCode);
     }
 
     [Fact]
@@ -166,7 +155,7 @@ public class FaceClientTests : IDisposable
         await BindAsync($"faceClientId={mine.Id}&", bindId);
         await BindAsync($"faceClientId={other.Id}&", Guid.NewGuid());
 
-        var list = await _client.GetFromJsonAsync<ListResultDto<FaceClientDto>>($"{Url}/unbind-list/{bindId}");
+        var list = await Client.GetFromJsonAsync<ListResultDto<FaceClientDto>>($"{Url}/unbind-list/{bindId}");
 
         Assert.Equal(new[] { mine.Id, free.Id }.Order(), list.Items.Select(x => x.Id).Order());
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.TestHost;
@@ -16,25 +15,15 @@ using static Zalvotia.Ics.Face.Tests.FaceApiFactory;
 
 namespace Zalvotia.Ics.Face.Tests;
 
-public class FaceRecordTests : IDisposable
+public class FaceRecordTests : FaceApiTest
 {
     private const string RecordUrl = "/api/ics/face/records/record";
     private const string AttendanceUrl = "/api/ics/face/clients/attendance";
     private static readonly DateTime Day = new(2020, 3, 2);
-    private readonly FaceApiFactory _factory = new();
-    private readonly HttpClient _client;
-
-    public FaceRecordTests()
-    {
-        _client = _factory.CreateClient();
-    }
-
-    public void Dispose() => _factory.Dispose();
-
     private async Task<ListResultDto<FaceAttendanceDto>> MonthAsync(params (string Employee, string Time)[] scans)
     {
-        await _factory.SeedAsync(scans.Select(s => (object)Record(s.Employee, Day.Add(TimeSpan.Parse(s.Time)))).ToArray());
-        return await _client.GetFromJsonAsync<ListResultDto<FaceAttendanceDto>>($"{AttendanceUrl}?StartTime=2020-03-01&EndTime=2020-03-31");
+        await Factory.SeedAsync(scans.Select(s => (object)Record(s.Employee, Day.Add(TimeSpan.Parse(s.Time)))).ToArray());
+        return await Client.GetFromJsonAsync<ListResultDto<FaceAttendanceDto>>($"{AttendanceUrl}?StartTime=2020-03-01&EndTime=2020-03-31");
     }
 
     [Theory]
@@ -42,9 +31,9 @@ public class FaceRecordTests : IDisposable
     [InlineData(AttendanceUrl)]
     public async Task Current_gives_the_devices_latest_record(string url)
     {
-        await _factory.SeedAsync(Record("张三", Day.AddHours(9)), Record("李四", Day.AddHours(8)), Record("王五", Day.AddHours(10), "D2"));
+        await Factory.SeedAsync(Record("张三", Day.AddHours(9)), Record("李四", Day.AddHours(8)), Record("王五", Day.AddHours(10), "D2"));
 
-        Assert.Equal("张三", (await _client.GetFromJsonAsync<FaceRecordDto>($"{url}/current?deviceNo=D1")).EmployeeName);
+        Assert.Equal("张三", (await Client.GetFromJsonAsync<FaceRecordDto>($"{url}/current?deviceNo=D1")).EmployeeName);
     }
 
     [Theory]
@@ -53,9 +42,9 @@ public class FaceRecordTests : IDisposable
     public async Task Get_finds_a_record_by_id(string url)
     {
         var record = Record("张三", Day);
-        await _factory.SeedAsync(record);
+        await Factory.SeedAsync(record);
 
-        Assert.Equal(Day, (await _client.GetFromJsonAsync<FaceRecordDto>($"{url}/{record.Id}")).RecordTime);
+        Assert.Equal(Day, (await Client.GetFromJsonAsync<FaceRecordDto>($"{url}/{record.Id}")).RecordTime);
     }
 
     [Theory]
@@ -63,10 +52,10 @@ public class FaceRecordTests : IDisposable
     [InlineData(AttendanceUrl)]
     public async Task List_filters_by_module_and_time_oldest_first(string url)
     {
-        await _factory.SeedAsync(Record("张三", Day.AddHours(9)), Record("李四", Day.AddHours(8)),
+        await Factory.SeedAsync(Record("张三", Day.AddHours(9)), Record("李四", Day.AddHours(8)),
             Record("王五", Day.AddHours(8), moduleCode: "canteen"), Record("赵六", Day.AddDays(1)), Record("钱七", Day.AddDays(-1)));
 
-        var list = await _client.GetFromJsonAsync<ListResultDto<FaceRecordDto>>(
+        var list = await Client.GetFromJsonAsync<ListResultDto<FaceRecordDto>>(
             $"{url}/list?ModuleCode=gate&StartTime=2020-03-02&EndTime=2020-03-02T23:59:59");
 
         Assert.Equal(new[] { "李四", "张三" }, list.Items.Select(x => x.EmployeeName));
@@ -78,9 +67,9 @@ public class FaceRecordTests : IDisposable
     public async Task EmployeeLast_binds_the_route_value(string url)
     {
         var last = Record("张三", Day.AddHours(9));
-        await _factory.SeedAsync(Record("张三", Day.AddHours(8)), last, Record("李四", Day.AddHours(10)));
+        await Factory.SeedAsync(Record("张三", Day.AddHours(8)), last, Record("李四", Day.AddHours(10)));
 
-        Assert.Equal(last.Id, (await _client.GetFromJsonAsync<FaceRecordDto>($"{url}/employee-last/{last.EmployeeId}")).Id);
+        Assert.Equal(last.Id, (await Client.GetFromJsonAsync<FaceRecordDto>($"{url}/employee-last/{last.EmployeeId}")).Id);
     }
 
     [Theory]
@@ -89,19 +78,19 @@ public class FaceRecordTests : IDisposable
     public async Task TodayCount_counts_distinct_employees_scanned_today_on_the_groups_devices(string url)
     {
         var group = Guid.NewGuid();
-        await _factory.SeedAsync(new FaceClient { DeviceNo = "D1", GroupId = group }, new FaceClient { DeviceNo = "D2" },
+        await Factory.SeedAsync(new FaceClient { DeviceNo = "D1", GroupId = group }, new FaceClient { DeviceNo = "D2" },
             Record("张三", DateTime.Now), Record("张三", DateTime.Now), Record("李四", DateTime.Now),
             Record("王五", DateTime.Now, "D2"), Record("赵六", DateTime.Today.AddDays(-1)));
 
-        Assert.Equal(2, (await _client.GetFromJsonAsync<FacePersonNumberDto>($"{url}/today-count/{group}")).Count);
+        Assert.Equal(2, (await Client.GetFromJsonAsync<FacePersonNumberDto>($"{url}/today-count/{group}")).Count);
     }
 
     [Fact]
     public async Task Page_is_newest_first_with_the_total()
     {
-        await _factory.SeedAsync(Record("张三", Day.AddHours(8)), Record("李四", Day.AddHours(10)), Record("王五", Day.AddHours(9)));
+        await Factory.SeedAsync(Record("张三", Day.AddHours(8)), Record("李四", Day.AddHours(10)), Record("王五", Day.AddHours(9)));
 
-        var page = await _client.GetFromJsonAsync<PagedResultDto<FaceRecordDto>>($"{RecordUrl}?SkipCount=1&MaxResultCount=1");
+        var page = await Client.GetFromJsonAsync<PagedResultDto<FaceRecordDto>>($"{RecordUrl}?SkipCount=1&MaxResultCount=1");
 
         Assert.Equal(3, page.TotalCount);
         Assert.Equal("王五", Assert.Single(page.Items).EmployeeName);
@@ -112,10 +101,10 @@ public class FaceRecordTests : IDisposable
     [InlineData(AttendanceUrl)]
     public async Task Export_collapses_repeat_scans_within_ten_minutes_under_the_module_title(string url)
     {
-        var client = _factory.WithWebHostBuilder(b => b.ConfigureTestServices(s =>
+        var client = Factory.WithWebHostBuilder(b => b.ConfigureTestServices(s =>
             s.Configure<FaceModuleOptions>(o => o.ModuleContributors.Add(new FaceModuleOptionsItem("gate", "门禁"))))).CreateClient();
         // 张三 8:00, 8:05, 8:12 keeps 8:00 and 8:12; 李四 9:00, 王五 9:01, 李四 9:02 keeps all three.
-        await _factory.SeedAsync(Record("张三", Day.AddMinutes(480)), Record("张三", Day.AddMinutes(485)), Record("张三", Day.AddMinutes(492)),
+        await Factory.SeedAsync(Record("张三", Day.AddMinutes(480)), Record("张三", Day.AddMinutes(485)), Record("张三", Day.AddMinutes(492)),
             Record("李四", Day.AddMinutes(540)), Record("王五", Day.AddMinutes(541)), Record("李四", Day.AddMinutes(542)));
 
         var sheet = new XSSFWorkbook(await client.GetStreamAsync($"{url}/export?ModuleCode=gate")).GetSheetAt(0);
@@ -128,10 +117,10 @@ public class FaceRecordTests : IDisposable
     [Fact]
     public async Task Export_title_falls_back_to_the_module_code_then_the_localized_text()
     {
-        await _factory.SeedAsync(Record("张三", Day));
+        await Factory.SeedAsync(Record("张三", Day));
 
-        Assert.Equal("canteen", new XSSFWorkbook(await _client.GetStreamAsync($"{RecordUrl}/export?ModuleCode=canteen")).GetSheetAt(0).SheetName);
-        Assert.Equal("人脸识别记录", new XSSFWorkbook(await _client.GetStreamAsync($"{RecordUrl}/export")).GetSheetAt(0).SheetName);
+        Assert.Equal("canteen", new XSSFWorkbook(await Client.GetStreamAsync($"{RecordUrl}/export?ModuleCode=canteen")).GetSheetAt(0).SheetName);
+        Assert.Equal("人脸识别记录", new XSSFWorkbook(await Client.GetStreamAsync($"{RecordUrl}/export")).GetSheetAt(0).SheetName);
     }
 
     [Fact]
@@ -163,7 +152,7 @@ public class FaceRecordTests : IDisposable
     [Fact]
     public async Task Monthly_sheet_takes_the_first_attendance_setting()
     {
-        await _factory.SeedAsync(new FaceAttendanceSetting
+        await Factory.SeedAsync(new FaceAttendanceSetting
         {
             FirstCheckInTime = new TimeSpan(9, 0, 0), FirstCheckOutTime = new TimeSpan(12, 0, 0),
             SecondCheckInTime = new TimeSpan(13, 0, 0), SecondCheckOutTime = new TimeSpan(17, 0, 0)
