@@ -165,15 +165,15 @@ namespace Zalvotia.Ics.Face.Clients
                 }
 
                 // 提取该天的最早打卡记录和最晚打卡记录（下午）
-                var firstCheckIn2 = dayGroup.Records
+                var afternoonCheckIn = dayGroup.Records
                     .FirstOrDefault(r => r.RecordTime.TimeOfDay > attendanceSetting.FirstCheckOutTime && r.RecordTime.TimeOfDay < attendanceSetting.SecondCheckOutTime);
 
-                var lastCheckOut2 = dayGroup.Records
+                var afternoonCheckOut = dayGroup.Records
                     .LastOrDefault(r => r.RecordTime.TimeOfDay > attendanceSetting.SecondCheckInTime);
 
                 // The text built here must match exactly, because the counts below search it for
                 // substrings. Both halves missing gives "缺勤".
-                if (firstCheckIn2 == null || lastCheckOut2 == null)
+                if (afternoonCheckIn == null || afternoonCheckOut == null)
                 {
                     if (status == "上午缺勤")
                     {
@@ -187,13 +187,13 @@ namespace Zalvotia.Ics.Face.Clients
                 else
                 {
                     // 检查上班是否迟到
-                    if (firstCheckIn2.RecordTime.TimeOfDay > attendanceSetting.SecondCheckInTime)
+                    if (afternoonCheckIn.RecordTime.TimeOfDay > attendanceSetting.SecondCheckInTime)
                     {
                         status = status == "正常" ? "下午迟到" : $"{status} 下午迟到";
                     }
 
                     // 检查下班是否早退
-                    if (lastCheckOut2.RecordTime.TimeOfDay < attendanceSetting.SecondCheckOutTime)
+                    if (afternoonCheckOut.RecordTime.TimeOfDay < attendanceSetting.SecondCheckOutTime)
                     {
                         status = status == "正常" ? "下午早退" : $"{status} 下午早退";
                     }
@@ -262,10 +262,9 @@ namespace Zalvotia.Ics.Face.Clients
             this.Logger.LogError("startTime:" + startTime);
 
             this.Logger.LogError("GetListAsync");
-            var list2 = await _service.GetAllListAsync(input);
-            int listLength = list2.Items.Count;
-            this.Logger.LogError($"List length: {listLength}");
-            return GenerateMonthlyAttendanceRecords(list2, startTime, attendanceSettings);
+            var faceRecords = await _service.GetAllListAsync(input);
+            this.Logger.LogError($"List length: {faceRecords.Items.Count}");
+            return GenerateMonthlyAttendanceRecords(faceRecords, startTime, attendanceSettings);
         }
 
         [HttpGet]
@@ -322,17 +321,15 @@ namespace Zalvotia.Ics.Face.Clients
         {
             var list = await _service.GetAllListAsync(input);
 
-            var list2 = list.Items;
-
             // 按时间排序
-            var groupedByEmployee = list2.OrderBy(x => x.RecordTime);
+            var sortedRecords = list.Items.OrderBy(x => x.RecordTime);
 
             var filteredRecords = new List<FaceRecordDto>();
 
             Guid lastEmployeeId = Guid.Empty;
             DateTime lastDateTime = DateTime.MinValue;
             // 遍历每条记录，同一员工 10 分钟内的连续记录只保留第一条
-            foreach (var record in groupedByEmployee)
+            foreach (var record in sortedRecords)
             {
                 // The window is measured from the last kept scan, not the last seen one. Scans at
                 // 8:00, 8:06 and 8:11 keep 8:00 and 8:11.
