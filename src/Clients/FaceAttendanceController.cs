@@ -160,7 +160,7 @@ namespace Zalvotia.Ics.Face.Clients
                     // 检查下班是否早退
                     if (lastCheckOut.RecordTime.TimeOfDay < attendanceSetting.FirstCheckOutTime)
                     {
-                        status = status == "上午迟到" ? $"上午迟到 上午早退" : "上午早退";
+                        status = status == "上午迟到" ? "上午迟到 上午早退" : "上午早退";
                     }
                 }
 
@@ -217,11 +217,8 @@ namespace Zalvotia.Ics.Face.Clients
                     // 开始时间是本月
                     if (isCurrentMonth)
                     {
-                        // 获取本月当前日期
-                        int currentDay = currentDate.Day;
-
                         // 将当前日期及之后的日期填充为空格
-                        if(day >= currentDay)
+                        if(day >= currentDate.Day)
                         {
                             employeeAttendance.DailyStatus[day] = " ";
                             continue;
@@ -251,8 +248,7 @@ namespace Zalvotia.Ics.Face.Clients
         {
             // 查询考勤设置表
             var attendanceSettings = await _attendanceSettingService.GetAllListAsync();
-            int attendanceSettingsListLength = attendanceSettings.Items.Count;
-            this.Logger.LogError($"FaceAttendanceController AttendanceSettings List length: {attendanceSettingsListLength}");
+            this.Logger.LogError($"FaceAttendanceController AttendanceSettings List length: {attendanceSettings.Items.Count}");
             this.Logger.LogError("GetListAsync:" + input.StartTime);
 
 
@@ -276,19 +272,19 @@ namespace Zalvotia.Ics.Face.Clients
             var options = LazyServiceProvider.LazyGetRequiredService<IOptions<FaceModuleOptions>>().Value;
             var module = options.ModuleContributors.FirstOrDefault(x => x.ModuleCode == input.ModuleCode);
             var moduleName = module?.Title ?? input.ModuleCode;
-            if (string.IsNullOrEmpty(moduleName)) moduleName = base.L["FaceRecord"];
+            if (string.IsNullOrEmpty(moduleName)) moduleName = L["FaceRecord"];
             // Calls the private overload, which collapses repeat scans, not the public list
             // endpoint. The kq flag reaches it but does not affect the result.
             var list = await this.GetAllListAsync(input, kq);
             var columns = new List<Column>
             {
-                new Column { Title = base.L["FaceRecordRecordTime"], Width = 9},
-                new Column { Title = base.L["FaceRecordEmployeeName"], Width = 5},
-                new Column { Title = base.L["FaceRecordEmployeeCode"], Width = 8},
-                new Column { Title = base.L["FaceRecordDepartmentName"], Width = 10},
-                new Column { Title = base.L["FaceRecordEmployeeTypeName"], Width = 10},
-                new Column { Title = base.L["FaceRecordClientName"], Width = 8},
-                new Column { Title = base.L["FaceRecordPhone"], Width = 8}
+                new Column { Title = L["FaceRecordRecordTime"], Width = 9},
+                new Column { Title = L["FaceRecordEmployeeName"], Width = 5},
+                new Column { Title = L["FaceRecordEmployeeCode"], Width = 8},
+                new Column { Title = L["FaceRecordDepartmentName"], Width = 10},
+                new Column { Title = L["FaceRecordEmployeeTypeName"], Width = 10},
+                new Column { Title = L["FaceRecordClientName"], Width = 8},
+                new Column { Title = L["FaceRecordPhone"], Width = 8}
             };
 
             // The value lambda must return one value for each column index 0 to 6, in the same
