@@ -49,10 +49,10 @@ public class FaceRecordController : FaceController,
     [Route("export")]
     public virtual async Task<IActionResult> ExportAsync(FaceRecordRequestDto input, [FromQuery] bool kq = false)
     {
-        var o = LazyServiceProvider.LazyGetRequiredService<IOptions<FaceModuleOptions>>().Value;
+        var options = LazyServiceProvider.LazyGetRequiredService<IOptions<FaceModuleOptions>>().Value;
         // The sheet and file name come from the configured module contributor's title; without a
         // match the module code is used, and if that is empty too, the localized FaceRecord text.
-        var moduleInfo = o.ModuleContributors.FirstOrDefault(x => x.ModuleCode == input.ModuleCode);
+        var moduleInfo = options.ModuleContributors.FirstOrDefault(x => x.ModuleCode == input.ModuleCode);
         var moduleName = moduleInfo?.Title ?? input.ModuleCode;
         if (string.IsNullOrEmpty(moduleName))
         {
@@ -127,24 +127,23 @@ public class FaceRecordController : FaceController,
         // Collapses repeated passes: records are walked in time order and one is dropped when it
         // has the same employee as the last kept record and is under 10 minutes after it.
         var data = await _service.GetAllListAsync(input);
-        var items = data.Items;
         // The empty Guid and MinValue start the walk so the first record is always kept.
-        var last = Guid.Empty;
+        var lastEmployeeId = Guid.Empty;
         var lastTime = DateTime.MinValue;
         var list = new List<FaceRecordDto>();
         // Comparison is only against the last kept record. A at 8:00, 8:05, 8:12 keeps 8:00 and
         // 8:12, since 8:12 is 12 minutes after 8:00. A 8:00, B 8:01, A 8:02 keeps all three
         // because B resets the check.
-        foreach (var item in items.OrderBy(x => x.RecordTime))
+        foreach (var item in data.Items.OrderBy(x => x.RecordTime))
         {
-            if (last == item.EmployeeId && item.RecordTime - lastTime <
+            if (lastEmployeeId == item.EmployeeId && item.RecordTime - lastTime <
                 TimeSpan.FromMinutes(10))
             {
                 continue;
             }
 
             list.Add(item);
-            last = item.EmployeeId;
+            lastEmployeeId = item.EmployeeId;
             lastTime = item.RecordTime;
         }
 
