@@ -8,7 +8,6 @@ using Zalvotia.Ics.Face.Authorizations;
 using Zalvotia.Ics.Face.Authorizations.Dtos;
 using Zalvotia.Ics.Face.Records.Dtos;
 using Volo.Abp;
-using Zalvotia.Ics.Face.Records;
 using NPOI.SS.UserModel;
 
 namespace Zalvotia.Ics.Face.Records
@@ -38,12 +37,12 @@ namespace Zalvotia.Ics.Face.Records
                 {
                     // iRow indexes res.Items, so the row count passed above must stay equal to
                     // res.Items.Count.
-                    var file = res.Items[iRow];
+                    var record = res.Items[iRow];
                     //得到单元格数据
                     switch (iCol)
                     {
                         case 0:
-                            return file.RecordTime.ToString("yyyy-MM-dd HH:mm:ss");
+                            return record.RecordTime.ToString("yyyy-MM-dd HH:mm:ss");
                     }
 
                     // Only column 0 (record time) gets a value; every other column is returned as
@@ -98,33 +97,33 @@ namespace Zalvotia.Ics.Face.Records
                 },
                 list.Count, (row, colIndex) =>
                 {
-                    var v = list[row];
+                    var authorization = list[row];
                     switch (colIndex)
                     {
                         case 0:
-                            return v.Name;
+                            return authorization.Name;
                         case 1:
-                            return v.Code;
+                            return authorization.Code;
                         case 2:
-                            return v.DepartmentName;
+                            return authorization.DepartmentName;
                         case 3:
-                            return v.TypeName;
+                            return authorization.TypeName;
                         case 4:
-                            return v.IdCard;
+                            return authorization.IdCard;
                         case 5:
-                            return v.Phone;
+                            return authorization.Phone;
                         case 6:
-                            return v.CardNo;
+                            return authorization.CardNo;
                         case 7:
                             // Never-failed authorizations get an empty cell; otherwise the cell
                             // holds the failure date as yyyy-MM-dd, a space, then the reason.
-                            if (!v.FailedTime.HasValue)
+                            if (!authorization.FailedTime.HasValue)
                             {
                                 return "";
                             }
 
-                            var time = v.FailedTime.Value.ToString("yyyy-MM-dd");
-                            return $"{time} {v.FailedReason}";
+                            var time = authorization.FailedTime.Value.ToString("yyyy-MM-dd");
+                            return $"{time} {authorization.FailedReason}";
                     }
 
                     return null;
