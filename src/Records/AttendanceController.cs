@@ -120,7 +120,7 @@ public class AttendanceController : FaceController, IAttendanceAppService
                         // so this depends on the declared order of AttendanceDtoState.
                         return record.Days.Count(day =>
                             day != AttendanceDtoState.None &&
-                            !(day < AttendanceDtoState.Exist));
+                            day >= AttendanceDtoState.Exist);
                 }
 
                 // Columns outside the layout get an empty string.
